@@ -6,6 +6,17 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Pelleren.Viewer
 {
 	/// <summary>
+	/// Vertex and index data that can be turned into GPU buffers.
+	/// </summary>
+	public interface IRenderable
+	{
+		VertexPositionTexture[] VertexData { get; }
+		Int16[] Indices { get; }
+		Matrix Transform { get; }
+		ConcreteRenderable GetConcreteRenderable(GraphicsDevice device);
+	}
+
+	/// <summary>
 	/// Plain vertex and index arrays. GPU buffers are created the first time they are requested.
 	/// </summary>
 	public class Renderable : IRenderable

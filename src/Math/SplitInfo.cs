@@ -67,4 +67,33 @@ namespace Pelleren.Viewer.Math
             return res;
         }
     }
+
+    public enum SplitState
+    {
+        NoSplit,
+        Split,
+        FocusSplit
+    }
+
+    /// <summary>
+    /// X means crossed and O means not, in edge order AB, BC, CA.
+    /// </summary>
+    public enum SplitCase
+    {
+        Invalid,
+        OXX,
+        XXO,
+        XOX
+    }
+
+    /// <summary>
+    /// The crossed edge of a focus split. The values are the edge indices AB = 0, BC = 1, CA = 2.
+    /// </summary>
+    public enum SplitCaseFocus
+    {
+        XOO = 0,
+        OXO = 1,
+        OOX = 2,
+        Invalid
+    }
 }
