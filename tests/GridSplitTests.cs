@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Pelleren.Viewer.Math;
+using Xunit;
+
+namespace Pelleren.Viewer.Tests
+{
+    public class GridSplitTests
+    {
+        static readonly SplitPlane2 Plane = new SplitPlane2(Vector2.Zero, new Vector2(1, 0));
+
+        static float Area(Vector2 a, Vector2 b, Vector2 c)
+        {
+            return System.Math.Abs((b.X - a.X) * (c.Y - a.Y) - (c.X - a.X) * (b.Y - a.Y)) / 2;
+        }
+
+        [Fact]
+        public void SplitCutsTheGridAlongTheRayBelowTheFocus()
+        {
+            var grid = new Grid(2.0f, 10);
+            var focus = new Vector2(0.13f, 0.07f);
+            grid.Split(new SplitPlane2(focus, new Vector2(1, 0)));
+
+            var split = grid.SplitGrid;
+            Assert.All(split.Indices, i => Assert.InRange(i, 0, split.VertexData.Length - 1));
+            var area = 0f;
+            for (var t = 0; t < split.Indices.Length; t += 3)
+            {
+                var p = split.Indices.Skip(t).Take(3).Select(i => split.VertexData[i].Position.XY()).ToArray();
+                area += Area(p[0], p[1], p[2]);
+                var crossesRay = p.Min(v => v.X) < focus.X && p.Max(v => v.X) > focus.X && p.Min(v => v.Y) < focus.Y;
+                Assert.False(crossesRay, "triangle " + t / 3 + " lies on both sides of the ray below the focus");
+            }
+            Assert.Equal(4f, area, 0.001f);
+            // The first cell lies far from the cut and keeps its triangle as it was.
+            Assert.Equal(grid.Indices.Take(3), split.Indices.Take(3));
+        }
+
+        // Which vertex lies alone on its side decides the case: A for XOX, B for XXO, C for OXX.
+        [Theory]
+        [InlineData(-1, 1, 1, SplitCase.XOX)]
+        [InlineData(1, -1, 1, SplitCase.XXO)]
+        [InlineData(1, 1, -1, SplitCase.OXX)]
+        public void EachSplitCaseGivesThreeTrianglesOnOneSideEach(float ax, float bx, float cx, SplitCase expected)
+        {
+            var tri = new Triangle2(new Vertex2(0, new Vector2(ax, 0), Vector2.Zero),
+                new Vertex2(1, new Vector2(bx, 0.5f), Vector2.Zero), new Vertex2(2, new Vector2(cx, 1), Vector2.Zero));
+            short next = 3;
+            var info = tri.ComputeSplitInfo(Plane, ref next);
+
+            Assert.Equal(expected, info.GetSplitCase());
+            Assert.Equal(7, next);
+            var pieces = tri.EmitTriangles(info).ToList();
+            Assert.Equal(3, pieces.Count);
+            foreach (var piece in pieces)
+            {
+                var signs = new[] { piece.A, piece.B, piece.C }.Select(v => System.Math.Sign(Plane.Height(v.Position))).Distinct();
+                Assert.Single(signs);
+            }
+        }
+
+        [Fact]
+        public void IntersectsCountsAVertexOnTheLineAsACrossing()
+        {
+            Vertex2 At(float x, float y) => new Vertex2(0, new Vector2(x, y), Vector2.Zero);
+            var touching = new Triangle2(At(0, 0), At(1, 0), At(1, 1));
+            var missed = new Triangle2(At(0.5f, 0), At(1, 0), At(1, 1));
+            short next = 0;
+
+            Assert.True(Plane.Intersects(touching));
+            Assert.Equal(SplitState.Split, touching.ComputeSplitInfo(Plane, ref next).State);
+            Assert.False(Plane.Intersects(missed));
+            Assert.False(new SplitPlane2(Vector2.Zero, new Vector2(0, 1)).IsTriangleAbovePlane(touching));
+        }
+    }
+}
