@@ -141,19 +141,19 @@ namespace Pelleren.Viewer
 				if (plane.Intersects(tri))
 				{
                     
-					if (!flippedPlane.IsTriangleAbovePlane(tri))
+					if (!flippedPlane.IsTriangleAbovePlane(tri) && !tri.ContainsPoint(plane.FocusPoint))
 					{
 						info = Math.IntersectionUtils.ComputeSplitInfo(tri, plane, ref startIndex);
                         newVertices.AddRange(info.GetNewPoints());
 					}
-					if (flippedPlane.Intersects(tri))
+					if (tri.ContainsPoint(plane.FocusPoint))
 					{
-						info = Math.IntersectionUtils.ComputeSplitInfo(tri, plane, ref startIndex);
+						info = Math.IntersectionUtils.ComputeFocusSplitInfo(tri, plane, ref startIndex);
                         newVertices.AddRange(info.GetNewPoints());
 					}
 				}
 				// Triangles that were not split keep their original vertices and indices.
-				if (info.State == Math.SplitState.Split)
+				if (info.State != Math.SplitState.NoSplit)
 				{
 					newTriangles.AddRange(Math.IntersectionUtils.EmitTriangles(tri, info));
 				}

@@ -15,26 +15,46 @@ namespace Pelleren.Viewer.Tests
             return System.Math.Abs((b.X - a.X) * (c.Y - a.Y) - (c.X - a.X) * (b.Y - a.Y)) / 2;
         }
 
-        [Fact]
-        public void SplitCutsTheGridAlongTheRayBelowTheFocus()
+        // The focus lies in the lower, then in the upper triangle of its cell.
+        [Theory]
+        [InlineData(0.13f, 0.07f)]
+        [InlineData(0.3f, 0.1f)]
+        public void SplitCutsTheGridAlongTheRayBelowTheFocus(float x, float y)
         {
             var grid = new Grid(2.0f, 10);
-            var focus = new Vector2(0.13f, 0.07f);
+            var focus = new Vector2(x, y);
             grid.Split(new SplitPlane2(focus, new Vector2(1, 0)));
 
             var split = grid.SplitGrid;
             Assert.All(split.Indices, i => Assert.InRange(i, 0, split.VertexData.Length - 1));
+            // Every vertex that the cut adds is used.
+            Assert.Equal(split.VertexData.Length - grid.VertexData.Length, split.Indices.Where(i => i >= grid.VertexData.Length).Distinct().Count());
             var area = 0f;
             for (var t = 0; t < split.Indices.Length; t += 3)
             {
                 var p = split.Indices.Skip(t).Take(3).Select(i => split.VertexData[i].Position.XY()).ToArray();
                 area += Area(p[0], p[1], p[2]);
-                var crossesRay = p.Min(v => v.X) < focus.X && p.Max(v => v.X) > focus.X && p.Min(v => v.Y) < focus.Y;
+                // The pieces of the triangle that holds the focus reach above it; all others stay
+                // on one side of the ray.
+                var crossesRay = p.Min(v => v.X) < focus.X && p.Max(v => v.X) > focus.X && p.Max(v => v.Y) < focus.Y;
                 Assert.False(crossesRay, "triangle " + t / 3 + " lies on both sides of the ray below the focus");
             }
             Assert.Equal(4f, area, 0.001f);
             // The first cell lies far from the cut and keeps its triangle as it was.
             Assert.Equal(grid.Indices.Take(3), split.Indices.Take(3));
+        }
+
+        [Fact]
+        public void SplitCutsTheTriangleHoldingTheFocusOnlyBelowIt()
+        {
+            // In the upper triangle of its cell, so the ray leaves that triangle through the diagonal.
+            var focus = new Vector2(0.3f, 0.1f);
+            var grid = new Grid(2.0f, 10);
+            grid.Split(new SplitPlane2(focus, new Vector2(1, 0)));
+
+            var added = grid.SplitGrid.VertexData.Skip(grid.VertexData.Length).ToList();
+            Assert.NotEmpty(added);
+            Assert.All(added, v => Assert.True(v.Position.Y < focus.Y, "a vertex at " + v.Position + " lies above the focus"));
         }
 
         // Which vertex lies alone on its side decides the case: A for XOX, B for XXO, C for OXX.

@@ -49,8 +49,8 @@ namespace Pelleren.Viewer.Math
         }
 
         /// <summary>
-        /// Vertices come out in slot order, Item1 before Item2. This matches the order indices were
-        /// assigned, so each vertex lands at its Index.
+        /// Vertices come out in slot order, Item1 before Item2, then the focus pair. This matches the
+        /// order indices were assigned, so each vertex lands at its Index.
         /// </summary>
         public IEnumerable<VertexPositionTexture> GetNewPoints()
         {
@@ -63,6 +63,11 @@ namespace Pelleren.Viewer.Math
                     res.Add(pair.Item1.ToVertexPositionTexture());
                     res.Add(pair.Item2.ToVertexPositionTexture());
                 }
+            }
+            if (NewPointsFocus != null)
+            {
+                res.Add(NewPointsFocus.Item1.ToVertexPositionTexture());
+                res.Add(NewPointsFocus.Item2.ToVertexPositionTexture());
             }
             return res;
         }
