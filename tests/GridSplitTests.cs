@@ -27,8 +27,10 @@ namespace Pelleren.Viewer.Tests
 
             var split = grid.SplitGrid;
             Assert.All(split.Indices, i => Assert.InRange(i, 0, split.VertexData.Length - 1));
-            // Every vertex that the cut adds is used.
+            // Every vertex that the cut adds is used, and each lies where the picture has its
+            // texture coordinate.
             Assert.Equal(split.VertexData.Length - grid.VertexData.Length, split.Indices.Where(i => i >= grid.VertexData.Length).Distinct().Count());
+            Assert.All(split.VertexData, v => Assert.True(Utils.ApproxEqual(new Vector2(v.Position.X + 1, 1 - v.Position.Y) / 2, v.TextureCoordinate, 1e-4), "texture coordinate at " + v.Position));
             var area = 0f;
             for (var t = 0; t < split.Indices.Length; t += 3)
             {

@@ -126,8 +126,8 @@ namespace Pelleren.Viewer.Math
         {
             var baryCentric = tri.ComputeBaryCentric(p);
             Vector2 texCoord = new Vector2();
-            texCoord.X = tri.A.TexCoord.X + (tri.B.TexCoord.X - tri.A.TexCoord.X) * baryCentric.X;
-            texCoord.Y = tri.A.TexCoord.Y + (tri.C.TexCoord.Y - tri.A.TexCoord.Y) * baryCentric.Y;
+            texCoord.X = tri.A.TexCoord.X + (tri.C.TexCoord.X - tri.A.TexCoord.X) * baryCentric.X + (tri.B.TexCoord.X - tri.A.TexCoord.X) * baryCentric.Y;
+            texCoord.Y = tri.A.TexCoord.Y + (tri.C.TexCoord.Y - tri.A.TexCoord.Y) * baryCentric.X + (tri.B.TexCoord.Y - tri.A.TexCoord.Y) * baryCentric.Y;
             return texCoord;
         }
 
