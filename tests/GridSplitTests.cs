@@ -82,6 +82,25 @@ namespace Pelleren.Viewer.Tests
             }
         }
 
+        // The ray below the focus leaves the triangle through its lower edge: AB, BC or CA.
+        [Theory]
+        [InlineData(0, SplitCaseFocus.XOO)]
+        [InlineData(1, SplitCaseFocus.OXO)]
+        [InlineData(2, SplitCaseFocus.OOX)]
+        public void EachFocusSplitCaseCoversTheTriangleWithFivePieces(int lowerEdge, SplitCaseFocus expected)
+        {
+            var corners = new[] { new Vector2(-1, -1), new Vector2(1, -1), new Vector2(0.5f, 1) };
+            Vertex2 Corner(short i) => new Vertex2(i, corners[(i - lowerEdge + 3) % 3], Vector2.Zero);
+            var tri = new Triangle2(Corner(0), Corner(1), Corner(2));
+            short next = 3;
+            var info = tri.ComputeFocusSplitInfo(Plane, ref next);
+
+            Assert.Equal(expected, info.StateFocus);
+            var pieces = tri.EmitTriangles(info).ToList();
+            Assert.Equal(5, pieces.Count);
+            Assert.Equal(2f, pieces.Sum(p => Area(p.A.Position, p.B.Position, p.C.Position)), 0.001f);
+        }
+
         [Fact]
         public void IntersectsCountsAVertexOnTheLineAsACrossing()
         {

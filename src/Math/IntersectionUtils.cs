@@ -50,8 +50,8 @@ namespace Pelleren.Viewer.Math
                         var newVert2 = Vertex2.Interpolate(edge.A, edge.B, dwn, currentVertexIndex++);
                         info.NewPoints[j] = new Tuple<Vertex2, Vertex2>(newVert, newVert2);
                         // The edge index is cast directly to the case. EmitTriangles reads
-                        // NewPoints[0] for XOO and NewPoints[2] for OOX, so the enum order must
-                        // follow edge order.
+                        // NewPoints[0] for XOO, NewPoints[1] for OXO and NewPoints[2] for OOX, so
+                        // the enum order must follow edge order.
                         info.StateFocus = (SplitCaseFocus)j;
                         info.State = SplitState.FocusSplit;
 
@@ -163,6 +163,19 @@ namespace Pelleren.Viewer.Math
                         var c = new Triangle2(info.NewPointsFocus.Item1, info.NewPointsFocus.Item2, self.B);
                         var d = new Triangle2(info.NewPointsFocus.Item2, self.A, self.B);
                         var e = new Triangle2(info.NewPoints[2].Item2, self.A, info.NewPointsFocus.Item2);
+
+                        return new List<Triangle2>{a,b,c,d,e};
+                    }
+
+                    // Crossing on edge BC. The layout matches XOO, with B and C taking the places
+                    // of A and B.
+                    case SplitCaseFocus.OXO:
+                    {
+                        var a = new Triangle2(self.B, info.NewPoints[1].Item1, info.NewPointsFocus.Item1);
+                        var b = new Triangle2(self.B, info.NewPointsFocus.Item1, self.A);
+                        var c = new Triangle2(info.NewPointsFocus.Item1, info.NewPointsFocus.Item2, self.A);
+                        var d = new Triangle2(info.NewPointsFocus.Item2, self.C, self.A);
+                        var e = new Triangle2(info.NewPoints[1].Item2, self.C, info.NewPointsFocus.Item2);
 
                         return new List<Triangle2>{a,b,c,d,e};
                     }
