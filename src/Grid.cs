@@ -140,13 +140,13 @@ namespace Pelleren.Viewer
 				info.State = Math.SplitState.NoSplit;
 				if (plane.Intersects(tri))
 				{
-                    
-					if (!flippedPlane.IsTriangleAbovePlane(tri) && !tri.ContainsPoint(plane.FocusPoint))
+					var holdsFocus = tri.ContainsPoint(plane.FocusPoint);
+					if (!flippedPlane.IsTriangleAbovePlane(tri) && !holdsFocus)
 					{
 						info = Math.IntersectionUtils.ComputeSplitInfo(tri, plane, ref startIndex);
                         newVertices.AddRange(info.GetNewPoints());
 					}
-					if (tri.ContainsPoint(plane.FocusPoint))
+					if (holdsFocus)
 					{
 						info = Math.IntersectionUtils.ComputeFocusSplitInfo(tri, plane, ref startIndex);
                         newVertices.AddRange(info.GetNewPoints());
