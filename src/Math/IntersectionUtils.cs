@@ -31,8 +31,8 @@ namespace Pelleren.Viewer.Math
                 // True when the endpoint heights differ in sign, meaning the edge crosses the
                 // plane. A height of exactly zero has its own sign, so an endpoint lying on the
                 // plane also triggers this.
-                var sameSigns = !(System.Math.Sign(dist1) == System.Math.Sign(dist2));
-                if (sameSigns)
+                var crossesPlane = System.Math.Sign(dist1) != System.Math.Sign(dist2);
+                if (crossesPlane)
                 {
                     // Edge parameter where the height reaches zero. For example, heights 2 and -6
                     // give 2 / 8 = 0.25.
@@ -99,9 +99,9 @@ namespace Pelleren.Viewer.Math
                 var p2 = edge.B.Position;
                 var dist1 = plane.Height(p1);
                 var dist2 = plane.Height(p2);
-                var sameSigns = !(System.Math.Sign(dist1) == System.Math.Sign(dist2));
-                hit = hit || sameSigns;
-                if (sameSigns)
+                var crossesPlane = System.Math.Sign(dist1) != System.Math.Sign(dist2);
+                hit = hit || crossesPlane;
+                if (crossesPlane)
                 {
                     info.State = SplitState.Split;
 
