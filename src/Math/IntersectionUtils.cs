@@ -92,7 +92,6 @@ namespace Pelleren.Viewer.Math
 
             var edges = self.GetEdges();
             var j = 0;
-            var hit = false;
             foreach (var edge in edges)
             {
                 var p1 = edge.A.Position;
@@ -100,7 +99,6 @@ namespace Pelleren.Viewer.Math
                 var dist1 = plane.Height(p1);
                 var dist2 = plane.Height(p2);
                 var crossesPlane = System.Math.Sign(dist1) != System.Math.Sign(dist2);
-                hit = hit || crossesPlane;
                 if (crossesPlane)
                 {
                     info.State = SplitState.Split;
