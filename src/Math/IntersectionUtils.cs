@@ -37,8 +37,8 @@ namespace Pelleren.Viewer.Math
                     // Edge parameter where the height reaches zero. For example, heights 2 and -6
                     // give 2 / 8 = 0.25.
                     var p = dist1 / (dist1 - dist2);
-                    var vd3d = Vertex2.Interpolate(edge.A, edge.B, p);
-                    if (vd3d.Position.Y <= plane.FocusPoint.Y)
+                    var crossing = Vertex2.Interpolate(edge.A, edge.B, p);
+                    if (crossing.Position.Y <= plane.FocusPoint.Y)
                     {
                         // Two vertices 1e-5 either side of the crossing open a gap, so the two
                         // sides can be warped apart. At p = 0.25 they sit at 0.24999 and 0.25001.
