@@ -78,10 +78,10 @@ namespace Pelleren.Viewer
 
 
 			//setup the index buffer
-			var indexCount = (tesselation - 1)*(tesselation - 1)*2;
+			var triangleCount = (tesselation - 1)*(tesselation - 1)*2;
 			// Each cell has two triangles of three indices. Tesselation 5 gives 16 cells, 32
 			// triangles and 96 indices.
-			var indexData = new short[indexCount*3];
+			var indexData = new short[triangleCount*3];
 
 			var w = 0;
 			for (short j = 0; j < tesselation - 1; j++)

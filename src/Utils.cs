@@ -53,11 +53,11 @@ namespace Pelleren.Viewer
 		public static IRenderable ToRenderable(IEnumerable<Math.Triangle2> triangles, IEnumerable<VertexPositionTexture> vertices)
 		{
 			var lt = triangles.ToList();
-			var indexCount = lt.Count;
-			var indices = new Int16[indexCount * 3];
+			var triangleCount = lt.Count;
+			var indices = new Int16[triangleCount * 3];
 
 			var w = 0;
-			for (var i = 0; i < indexCount; ++i)
+			for (var i = 0; i < triangleCount; ++i)
 			{
 				var tri = lt[i];
 				indices[w++] = tri.A.Index;
